@@ -70,11 +70,22 @@ namespace CheckListeningPort
             {
                 if (ExactMatch(temp, "TCP") && ExactMatch(temp, "0.0.0.0:" + portNumber))
                 {
-                    processName = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
+                    try
+                    {
+                        processName = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
+                    }
+                    catch
+                    {
+                        // The process ended after netstat ran: its name is unknown, so it is not
+                        // taken for the print server.
+                        processName = "";
+                    }
                     hasSamePort = true;
                     break;
                 }
             }
+            sr.Close();
+            process.Close();
 
             String userDefinedPortNumber = RegistryValue.GetUserDefinedPortNumber();
 

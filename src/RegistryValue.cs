@@ -13,9 +13,9 @@ namespace CheckListeningPort
             try
             {
                 RegistryKey key = Registry.Users.OpenSubKey(".DEFAULT\\Software\\Quavilor\\Quavilor Flip Printing Software\\");
-                // A missing key or value throws here, and the catch turns that into an empty
+                // A missing key throws here and a missing value gives null; both end as an empty
                 // string, so callers never get null.
-                String port = key.GetValue("Port").ToString();
+                String port = key.GetValue("Port")?.ToString();
                 key.Close();
                 if (key != null && port != null)
                 {
