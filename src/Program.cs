@@ -63,16 +63,16 @@ namespace CheckListeningPort
 
             bool hasSamePort = false;
             String processName = null;
-            String temp;
+            String line;
             // Only the first matching TCP line is used; later listeners on the same port are
             // ignored.
-            while ((temp = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                if (ExactMatch(temp, "TCP") && ExactMatch(temp, "0.0.0.0:" + portNumber))
+                if (ExactMatch(line, "TCP") && ExactMatch(line, "0.0.0.0:" + portNumber))
                 {
                     try
                     {
-                        processName = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
+                        processName = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
                     }
                     catch
                     {
