@@ -72,7 +72,7 @@ namespace CheckListeningPort
                 {
                     try
                     {
-                        processName = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
+                        processName = Process.GetProcessById(Convert.ToInt32(line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries)[4])).ProcessName;
                     }
                     catch
                     {
